@@ -247,7 +247,7 @@ namespace Folga
             MeasuringSentence();
             speedLink.Visible = false;
             footer.Set(L.T("Leva de alguns segundos a um minuto, depende do disco."), Theme.Tertiary);
-            Buttons();
+            Buttons(null, null);
             list.SetRows(new List<Row>());
             bar.Busy = true;
             bar.Selected = -1;
