@@ -35,7 +35,7 @@ namespace Folga
 
         // Pastas de biblioteca de jogo. Com barra dos dois lados, para não bater no meio de
         // outro caminho por acaso.
-        static readonly string[] Roots =
+        internal static readonly string[] Roots =
         {
             @"\steamapps\common\", @"\epic games\", @"\riot games\", @"\xboxgames\", @"\gog games\",
             @"\gog galaxy\games\", @"\ea games\", @"\electronic arts\", @"\ubisoft game launcher\games\",

@@ -267,7 +267,7 @@ namespace Folga
         /// <summary>
         /// Any WMI failure is swallowed; objects read before the failure are still returned.
         /// </summary>
-        static List<ManagementObject> Query(string ns, string q)
+        internal static List<ManagementObject> Query(string ns, string q)
         {
             var list = new List<ManagementObject>();
             try
@@ -279,12 +279,12 @@ namespace Folga
             catch { }
             return list;
         }
-        static string Str(ManagementObject o, string p)
+        internal static string Str(ManagementObject o, string p)
         {
             // Never returns null, so callers can use Length and Regex without checks.
             try { var v = o[p]; return v == null ? "" : v.ToString().Trim(); } catch { return ""; }
         }
-        static long Long(ManagementObject o, string p)
+        internal static long Long(ManagementObject o, string p)
         {
             try { var v = o[p]; return v == null ? 0 : Convert.ToInt64(v); } catch { return 0; }
         }
