@@ -75,7 +75,7 @@ namespace Folga
             DoubleBuffered = true;
             KeyPreview = true;
             try { Icon = Icon.ExtractAssociatedIcon(Application.ExecutablePath); } catch { }
-            ClientSize = new Size(Theme.S(880), Theme.S(HeaderPx) + Theme.S(516));
+            ClientSize = new Size(Theme.S(880), Theme.S(HeaderPx) + Theme.S(600));
             MinimumSize = new Size(Theme.S(720), Theme.S(HeaderPx) + Theme.S(420));
 
             tabs = new Segments(TabPages.Select(t => Get(t).Tab).ToArray()) { Selected = -1 };
@@ -141,6 +141,8 @@ namespace Folga
         void Place(Page p)
         {
             p.Bounds = new Rectangle(1, Theme.S(HeaderPx), ClientSize.Width - 2, ClientSize.Height - Theme.S(HeaderPx) - 1);
+            // A page born at this size never got a resize: its body is laid out here.
+            p.Rescale();
         }
 
         public void ShowRanking()
