@@ -164,6 +164,11 @@ namespace Folga
                        || main.NetworkInterfaceType == System.Net.NetworkInformation.NetworkInterfaceType.GigabitEthernet;
             }
 
+            // FOLGA_NET_TARGETS="roteador,alvo1,alvo2" troca os tres destinos por enderecos desta
+            // maquina (testes); sem ela, vale o que esta escrito.
+            string[] alt = (Environment.GetEnvironmentVariable("FOLGA_NET_TARGETS") ?? "").Split(',');
+            if (alt.Length == 3) gw = System.Net.IPAddress.Parse(alt[0]);
+
             var targets = new List<Target>();
             if (gw != null)
             {
@@ -171,8 +176,8 @@ namespace Folga
                 targets.Add(r.Router);
             }
             // Internet always holds these two entries, so First below never sees an empty list.
-            r.Internet.Add(new Target { Name = "Cloudflare", Address = "1.1.1.1" });
-            r.Internet.Add(new Target { Name = "Google", Address = "8.8.8.8" });
+            r.Internet.Add(new Target { Name = "Cloudflare", Address = alt.Length == 3 ? alt[1] : "1.1.1.1" });
+            r.Internet.Add(new Target { Name = "Google", Address = alt.Length == 3 ? alt[2] : "8.8.8.8" });
             targets.AddRange(r.Internet);
 
             // Os alvos sao independentes, um nao espera o outro.

@@ -47,6 +47,7 @@ namespace Folga.Tests
             // What an earlier test left in memory of state.json.
             State.LatestIssued = null;
             State.FeedSeq = 0;
+            Stats.Total = 0;
             return Json.Dir;
         }
 
