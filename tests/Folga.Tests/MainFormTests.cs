@@ -74,5 +74,29 @@ namespace Folga.Tests
             Assert.Equal("Modo de Jogo desligado", History.Recent(1)[0].Value);
             form.ExitApp();
         }
+    
+        // --tray: the window starts hidden but runs (pages, Ui calls); the tray panel opens.
+        [Fact]
+        public void TrayStartIsHiddenAndThePanelOpens()
+        {
+            Home.Fresh();
+            Environment.SetEnvironmentVariable("FOLGA_SERVER", "http://127.0.0.1:9");
+            var form = new MainForm { StartHidden = true };
+            form.Visible = true;
+            Assert.False(form.Visible);
+            Assert.IsType<SummaryPage>(form.Current);
+            bool ran = false;
+            form.Ui(() => ran = true);
+            Application.DoEvents();
+            Assert.True(ran);
+            var panel = new TrayPanel(form);
+            panel.ShowNearTray();
+            Application.DoEvents();
+            Assert.True(panel.Visible);
+            panel.Close();
+            form.ShowFromTray();
+            Assert.True(form.Visible);
+            form.ExitApp();
+        }
     }
 }
