@@ -511,6 +511,7 @@ namespace Folga
             float ratio = scale / Theme.Scale;
             Theme.Scale = scale;
             ClientSize = new Size((int)Math.Round(ClientSize.Width * ratio), (int)Math.Round(ClientSize.Height * ratio));
+            CenterToScreen();
             foreach (Control c in pages.Values.Cast<Control>().Concat(Controls.Cast<Control>()).Distinct().ToList()) Rescaled(c, ratio);
             foreach (Page p in pages.Values) p.Rescale();
             Arrange();
