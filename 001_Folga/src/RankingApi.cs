@@ -148,9 +148,10 @@ namespace Folga {
             if (Fake) {
                 Later(() => {
                     var b = new RankBoard { Name = kind, Total = only != null ? 3 : 41 };
+                    BenchLocal sample = BenchLocal.Sample();
                     string[] nicks = { "Tatu Veloz #1007", "Capivara Gelada #4821", "Jaguatirica #3310" };
                     for (int i = 0; i < 3; i++)
-                        b.Items.Add(new RankEntry { Pos = i + 1, Score = 14200 - i * 900, Nick = nicks[i], Cpu = BenchLocal.Sample().Cpu, Gpu = BenchLocal.Sample().GpuName, Country = "BR", Value = kind == "frio" ? 61 + i * 4 : 4650 - i * 120 });
+                        b.Items.Add(new RankEntry { Pos = i + 1, Score = 14200 - i * 900, Nick = nicks[i], Cpu = sample.Cpu, Gpu = sample.GpuName, Country = "BR", Value = kind == "frio" ? 61 + i * 4 : 4650 - i * 120 });
                     return b;
                 }, done);
                 return;

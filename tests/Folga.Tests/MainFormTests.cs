@@ -67,7 +67,7 @@ namespace Folga.Tests
 
         // Notify keeps the change in the history, where the summary sees it.
         [Fact]
-        public void NotifyRecordsTheChangeAndItsUndo()
+        public void NotifyRecordsTheChange()
         {
             MainForm form = Start();
             form.Notify("Modo de Jogo desligado", () => { });
