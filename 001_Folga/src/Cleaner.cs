@@ -181,18 +181,6 @@ namespace Folga {
 						} catch { p.Skipped++; }
 						if (p.Tick != null) p.Tick();
 					}
-					Prune(r);
-				}
-			} catch { }
-		}
-
-		// Pastas que ficaram vazias saem também; a raiz da categoria fica.
-		static void Prune(string root) {
-			try {
-				if (!Directory.Exists(root)) return;
-				foreach (string d in Directory.GetDirectories(root)) {
-					Prune(d);
-					try { if (!Directory.EnumerateFileSystemEntries(d).Any()) Directory.Delete(d); } catch { }
 				}
 			} catch { }
 		}

@@ -236,7 +236,8 @@ namespace Folga
 
     /// <summary>
     /// Live CPU, GPU and memory numbers for the meters and the tray: CPU load from the system
-    /// times, clock from the performance counter, GPU load from the vendor sensors.
+    /// times, clock from the performance counter, GPU load from the vendor sensors or else
+    /// Windows' GPU counters, VRAM in use from those counters.
     /// </summary>
     internal sealed class LiveCounters : IDisposable
     {
@@ -255,12 +256,52 @@ namespace Folga
         readonly string gpu;
         long lastIdle = -1, lastTotal;
         PerformanceCounter perf;
+        // Windows' GPU counters: one per 3D engine instance (they come and go with processes)
+        // and the dedicated memory in use of each adapter.
+        readonly Dictionary<string, PerformanceCounter> engines = new Dictionary<string, PerformanceCounter>();
+        readonly List<PerformanceCounter> vram = new List<PerformanceCounter>();
 
         public LiveCounters(string gpu)
         {
             this.gpu = gpu ?? "";
             try { perf = new PerformanceCounter("Processor Information", "% Processor Performance", "_Total"); } catch { perf = null; }
+            try
+            {
+                foreach (string n in new PerformanceCounterCategory("GPU Adapter Memory").GetInstanceNames())
+                    vram.Add(new PerformanceCounter("GPU Adapter Memory", "Dedicated Usage", n));
+            }
+            catch { }
             Cpu();
+            Engines();
+        }
+
+        // Carga da GPU pelos contadores do Windows: a soma dos processos em cada motor 3D, o
+        // motor mais ocupado. Instâncias novas ganham contador e as que sumiram saem; as que
+        // ficam guardam a leitura anterior, que a taxa precisa.
+        float Engines()
+        {
+            var load = new Dictionary<string, float>();
+            try
+            {
+                var names = new HashSet<string>(new PerformanceCounterCategory("GPU Engine").GetInstanceNames().Where(n => n.EndsWith("engtype_3D")));
+                foreach (string n in engines.Keys.Where(n => !names.Contains(n)).ToList())
+                {
+                    engines[n].Dispose();
+                    engines.Remove(n);
+                }
+                foreach (string n in names)
+                {
+                    PerformanceCounter c;
+                    if (!engines.TryGetValue(n, out c)) engines[n] = c = new PerformanceCounter("GPU Engine", "Utilization Percentage", n);
+                    // pid_1234_luid_0x…_phys_0_eng_0_engtype_3D: o motor é o que vem depois do processo.
+                    string engine = n.Substring(Math.Max(0, n.IndexOf("_luid_")));
+                    float v;
+                    load.TryGetValue(engine, out v);
+                    try { load[engine] = v + c.NextValue(); } catch { }
+                }
+            }
+            catch { }
+            return load.Count == 0 ? 0 : Math.Min(100, load.Values.Max());
         }
 
         // Carga da CPU entre duas leituras, pela diferença dos tempos do sistema.
@@ -296,12 +337,16 @@ namespace Folga
                 }
             }
             catch { }
+            // Os sensores da placa valem mais; sem eles, a carga vem dos contadores do Windows.
+            s.Gpu = Engines();
             try
             {
                 GpuReading r = GpuSensors.Read(gpu);
                 if (r != null && r.Load >= 0) s.Gpu = r.Load;
             }
             catch { }
+            foreach (PerformanceCounter c in vram)
+                try { s.VramUsed = Math.Max(s.VramUsed, c.RawValue); } catch { }
             return s;
         }
 
@@ -309,6 +354,10 @@ namespace Folga
         {
             try { if (perf != null) perf.Dispose(); } catch { }
             perf = null;
+            foreach (PerformanceCounter c in engines.Values.Concat(vram))
+                try { c.Dispose(); } catch { }
+            engines.Clear();
+            vram.Clear();
         }
     }
 }

@@ -194,9 +194,16 @@ namespace Folga
         public void Say(string text, string actionText = null, Action action = null)
         {
             note.Set(text, actionText, action);
-            note.Bounds = new Rectangle(Theme.S(56), ClientSize.Height - Theme.S(40) - Theme.S(12), ClientSize.Width - Theme.S(112), Theme.S(40));
+            PlaceNote();
             note.Visible = true;
             note.BringToFront();
+        }
+
+        // Just above the page's buttons (S(42) tall, centred S(48) above its bottom), so that it
+        // covers none of them.
+        void PlaceNote()
+        {
+            note.Bounds = new Rectangle(Theme.S(56), ClientSize.Height - 1 - Theme.S(48 + 21 + 8 + 40), ClientSize.Width - Theme.S(112), Theme.S(40));
         }
 
         /// <summary>
@@ -499,7 +506,7 @@ namespace Folga
             tabs.Bounds = new Rectangle(Theme.S(56) - 1, Theme.S(44), Math.Min(tabs.NaturalWidth, w - Theme.S(56)), tabs.Height);
             if (Current != null) Place(Current);
             if (ask != null) ask.Refit(this);
-            if (note.Visible) note.Width = w - Theme.S(112);
+            if (note.Visible) PlaceNote();
             Invalidate();
         }
 

@@ -17,8 +17,9 @@ namespace Folga
         // SpacePage has one colour per name. Index 5 takes the used space the walk can't see.
         public static readonly string[] Names = { "Jogos", "Programas", "Dados de apps", "Downloads", "Seus arquivos", "Windows e sistema", "Outros" };
 
-        // Os folders ficam em Dirs até esta profundidade abaixo da raiz.
-        const int Depth = 5;
+        // Os folders ficam em Dirs até esta profundidade abaixo da raiz: a de um app instalado só
+        // pro usuário, Users\<nome>\AppData\Local\Programs\<App>.
+        const int Depth = 6;
 
         static string Norm(string path)
         {

@@ -20,10 +20,14 @@ namespace Folga.Tests
             string newTemp = Home.File(Path.Combine(tmp, "new.tmp"), 4096, 0);
             string dump = Home.File(Path.Combine(Local, "CrashDumps", "app.dmp"), 8192, 30);
             string npm = Home.File(Path.Combine(Local, "npm-cache", "old.tgz"), 4096, 30);
+            // A link in temp to a folder of the user's: nothing behind it goes, empty folders neither.
+            string docs = Path.Combine(Home.Root, "Documents", "vazia");
+            Directory.CreateDirectory(docs);
+            Process.Start("ln", "-s \"" + Path.GetDirectoryName(docs) + "\" \"" + Path.Combine(tmp, "docs") + "\"").WaitForExit();
             Stats.Total = 0;
             Assert.Equal(0, AutoClean.Run());
             Assert.False(File.Exists(oldTemp));
-            Assert.False(Directory.Exists(Path.Combine(tmp, "setup")));
+            Assert.True(Directory.Exists(docs));
             Assert.False(File.Exists(dump));
             Assert.True(File.Exists(newTemp));
             Assert.True(File.Exists(npm));

@@ -61,7 +61,8 @@ namespace Folga.Tests
             Home.Fresh();
             string drive = Path.Combine(Home.Root, "drive");
             Home.File(Path.Combine(drive, "Games", "steamapps", "common", "Jogo", "jogo.pak"), 300000, 0);
-            string app = Path.Combine(drive, "Apps", "Editor");
+            // Installed for this user only: six folders below the drive's root.
+            string app = Path.Combine(drive, "Users", "eu", "AppData", "Local", "Programs", "Editor");
             Home.File(Path.Combine(app, "editor.bin"), 200000, 0);
             string marker = Path.Combine(Home.Root, "desinstalou");
             string uninstaller = Path.Combine(app, "uninstall.sh");
