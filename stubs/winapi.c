@@ -2,7 +2,8 @@
  * machines run folga under Mono on Linux, where Windows has no DLLs. Mapped by the <dllmap>
  * entries of folga.exe.config. Each call answers as a PC without that feature would (FALSE, an
  * error code), except where Linux has the same data: memory status from /proc/meminfo, system
- * CPU times from /proc/stat, unbuffered file I/O and page-aligned memory from POSIX. */
+ * CPU times from /proc/stat, processor features from /proc/cpuinfo, unbuffered file I/O and
+ * page-aligned memory from POSIX. */
 #define _GNU_SOURCE
 #include <fcntl.h>
 #include <stdint.h>
@@ -71,6 +72,27 @@ BOOL GetSystemTimes(int64_t *idle, int64_t *kernel, int64_t *user) {
     *kernel = (int64_t)(s + irq + sirq + i + w) * k;
     *user = (int64_t)(u + n) * k;
     return 1;
+}
+
+/* Processor features from the flags line of /proc/cpuinfo (x86; an Arm machine has none of
+ * these): PF_AVX2_INSTRUCTIONS_AVAILABLE 40, PF_AVX512F_INSTRUCTIONS_AVAILABLE 41,
+ * PF_VIRT_FIRMWARE_ENABLED 21 (vmx or svm). */
+BOOL IsProcessorFeaturePresent(int feature) {
+    const char *want = feature == 40 ? "avx2" : feature == 41 ? "avx512f" : feature == 21 ? "vmx" : NULL;
+    char line[8192];
+    BOOL found = 0;
+    if (!want) return 0;
+    FILE *f = fopen("/proc/cpuinfo", "r");
+    if (!f) return 0;
+    while (fgets(line, sizeof line, f)) {
+        if (strncmp(line, "flags", 5) != 0) continue;
+        char *w = strchr(line, ':');
+        for (w = w ? strtok(w + 1, " \t\n") : NULL; w; w = strtok(NULL, " \t\n"))
+            if (strcmp(w, want) == 0 || (feature == 21 && strcmp(w, "svm") == 0)) found = 1;
+        break;
+    }
+    fclose(f);
+    return found;
 }
 
 /* Page-aligned memory for unbuffered I/O. */
