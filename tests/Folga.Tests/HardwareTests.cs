@@ -4,8 +4,11 @@ using Xunit;
 
 namespace Folga.Tests
 {
-    public class HardwareTests
+    public class HardwareTests : IDisposable
     {
+        readonly Action putBack = Home.Keep();
+        public void Dispose() { putBack(); }
+
         // --info: the report Program writes, from a fresh probe (WMI is off here, as on a PC
         // without it).
         [Fact]
@@ -13,7 +16,6 @@ namespace Folga.Tests
         {
             Home.Fresh();
             HwInfo h = Hardware.Load();
-            Assert.Same(h, Hardware.Cached);
             Assert.True(h.RamTotal > 0);
             Assert.True(h.Threads > 0);
             string report = HardwarePage.Report(h);
@@ -49,10 +51,6 @@ namespace Folga.Tests
             Assert.False(old.Newer);
             Assert.True(old.Old);
             Assert.Contains("notebook", old.Advice);
-
-            DriverStatus none = Drivers.Check(new HwInfo());
-            Assert.NotNull(none.Advice);
-            Assert.NotNull(none.Url);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Xunit;
 
@@ -51,6 +52,21 @@ namespace Folga.Tests
             return Json.Dir;
         }
 
+        // What tests change of the environment and of Feed.Current: a test class takes this when a
+        // test starts and calls what it returns when the test ends, which puts them back.
+        static readonly string[] Shared = { "FOLGA_SERVER", "ProgramW6432", "SCHTASKS_STATE", "FOLGA_NET_TARGETS", "FOLGA_FAKE_FIRMWARE", "FOLGA_FAKE_WINGET_FAIL" };
+
+        public static Action Keep()
+        {
+            string[] before = Shared.Select(Environment.GetEnvironmentVariable).ToArray();
+            FeedData feed = Feed.Current;
+            return () =>
+            {
+                for (int i = 0; i < Shared.Length; i++) Environment.SetEnvironmentVariable(Shared[i], before[i]);
+                Feed.Current = feed;
+            };
+        }
+
         // A file of the given size whose last change was days ago.
         public static string File(string path, int bytes, int daysAgo)
         {
@@ -61,7 +77,8 @@ namespace Folga.Tests
         }
     }
 
-    // The stand-in for the product's servers, on a port of its own, reached through FOLGA_SERVER.
+    // The stand-in for the product's servers, on a port of its own, reached through FOLGA_SERVER
+    // (which the test class puts back).
     sealed class Server : IDisposable
     {
         public readonly string State;
@@ -86,7 +103,6 @@ namespace Folga.Tests
         public void Dispose()
         {
             try { process.Kill(); process.WaitForExit(); } catch { }
-            Environment.SetEnvironmentVariable("FOLGA_SERVER", null);
         }
     }
 }

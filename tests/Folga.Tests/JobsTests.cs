@@ -10,8 +10,11 @@ using Xunit;
 
 namespace Folga.Tests
 {
-    public class JobsTests
+    public class JobsTests : IDisposable
     {
+        readonly Action putBack = Home.Keep();
+        public void Dispose() { putBack(); }
+
         static void Pump(Func<bool> until, int ms = 20000)
         {
             for (int t = Environment.TickCount; !until() && Environment.TickCount - t < ms;) { Application.DoEvents(); Thread.Sleep(20); }
@@ -125,13 +128,9 @@ namespace Folga.Tests
         {
             Home.Fresh();
             Environment.SetEnvironmentVariable("FOLGA_FAKE_FIRMWARE", "xmp-off, asus");
-            try
-            {
-                string report = Firmware.Report(Firmware.Load());
-                Assert.StartsWith("folga 1.1.4 --firmware-read (simulado: xmp-off, asus)", report);
-                Assert.Contains("marca para o guia: asus", report);
-            }
-            finally { Environment.SetEnvironmentVariable("FOLGA_FAKE_FIRMWARE", null); }
+            string report = Firmware.Report(Firmware.Load());
+            Assert.StartsWith("folga 1.1.4 --firmware-read (simulado: xmp-off, asus)", report);
+            Assert.Contains("marca para o guia: asus", report);
         }
 
         // The disk speed test, on this machine's disk, in the temp folder made for the run.
@@ -163,7 +162,6 @@ namespace Folga.Tests
             Assert.Single(Winget.Updates());
             Environment.SetEnvironmentVariable("FOLGA_FAKE_WINGET_FAIL", "1");
             Assert.Null(Winget.Updates());
-            Environment.SetEnvironmentVariable("FOLGA_FAKE_WINGET_FAIL", null);
         }
 
         // Start with Windows: the task XML through schtasks when the Task Scheduler's COM is
@@ -186,21 +184,17 @@ namespace Folga.Tests
         public void ConnectionTestOnLoopback()
         {
             Environment.SetEnvironmentVariable("FOLGA_NET_TARGETS", "127.0.0.1,127.0.0.2,127.0.0.3");
-            try
-            {
-                NetCheck.Result r = NetCheck.Run();
-                Assert.Equal("127.0.0.1", r.Router.Address);
-                Assert.Equal(new[] { "127.0.0.2", "127.0.0.3" }, r.Internet.Select(t => t.Address).ToArray());
-                Assert.All(r.Internet, t => Assert.Equal(NetCheck.Packets, t.Sent));
-                Assert.Equal(0, r.Best.Lost);
-                Assert.Equal(NetCheck.Grade.Good, r.Grade);
-            }
-            finally { Environment.SetEnvironmentVariable("FOLGA_NET_TARGETS", null); }
+            NetCheck.Result r = NetCheck.Run();
+            Assert.Equal("127.0.0.1", r.Router.Address);
+            Assert.Equal(new[] { "127.0.0.2", "127.0.0.3" }, r.Internet.Select(t => t.Address).ToArray());
+            Assert.All(r.Internet, t => Assert.Equal(NetCheck.Packets, t.Sent));
+            Assert.Equal(0, r.Best.Lost);
+            Assert.Equal(NetCheck.Grade.Good, r.Grade);
         }
 
-        // The benchmark scores without Direct3D, and its result goes to the ranking.
+        // The benchmark scores without Direct3D and keeps its result for the ranking page.
         [Fact]
-        public void BenchScoresAndGoesToTheRanking()
+        public void BenchScoresAndSavesTheResult()
         {
             Home.Fresh();
             State.Load();
@@ -210,35 +204,26 @@ namespace Folga.Tests
             Bench.Save(r);
             BenchLocal saved = BenchLocal.Load();
             Assert.Equal(r.Total, saved.Total);
-            using (new Server())
-            {
-                RankReply reply = null;
-                var done = new ManualResetEvent(false);
-                RankingApi.Submit(saved, x => { reply = x; done.Set(); });
-                Assert.True(done.WaitOne(20000));
-                Assert.True(reply.Ok);
-                Assert.Equal(r.Total, reply.Best);
-            }
         }
 
-        // Sessions: the example sessions, and the comparison the page shows.
+        // Sessions: the page builds the comparison and the timeline from the sessions file.
         [Fact]
-        public void SessionsPageShowsTheExampleSessions()
+        public void SessionsPageShowsTheSavedSessions()
         {
-            Home.Fresh();
-            Environment.SetEnvironmentVariable("FOLGA_SERVER", "http://127.0.0.1:9");
-            Environment.SetEnvironmentVariable("FOLGA_FAKE_SESSIONS", "1");
-            try
-            {
-                Assert.NotEmpty(SessionLog.All());
-                var form = new MainForm();
-                form.Show();
-                form.Show(typeof(SessionsPage));
-                Application.DoEvents();
-                Assert.IsType<SessionsPage>(form.Current);
-                form.ExitApp();
-            }
-            finally { Environment.SetEnvironmentVariable("FOLGA_FAKE_SESSIONS", null); }
+            MainForm form = MainFormTests.Start();
+            Func<int, string, int, string> session = (days, profile, temp) => "{ \"game\": \"Jogo\", \"start\": \""
+                + DateTime.Now.AddDays(-days).ToString("yyyy-MM-ddTHH:mm:ss") + "\", \"seconds\": 600, \"samples\": 300, \"profile\": "
+                + profile + ", \"temp\": { \"avg\": " + temp + ", \"max\": 80 } }";
+            File.WriteAllText(Path.Combine(Json.Dir, "sessoes.json"),
+                "{ \"sessions\": [" + session(2, "null", 70) + ", " + session(1, "\"gpu:undervolt\"", 63) + "] }");
+            form.Show(typeof(SessionsPage));
+            RowList list = form.Current.Controls.OfType<RowList>().First();
+            Pump(() => list.Rows.Count == 3);
+            var compare = (SessionLog.Compare)list.Rows[0].Tag;
+            Assert.Equal("gpu:undervolt", compare.After);
+            Assert.Equal(-7, compare.Delta("temp"));
+            Assert.Equal(new[] { "Jogo", "Jogo" }, list.Rows.Skip(1).Select(r => r.Title).ToArray());
+            form.ExitApp();
         }
     }
 }

@@ -5,8 +5,11 @@ using Xunit;
 
 namespace Folga.Tests
 {
-    public class MainFormTests
+    public class MainFormTests : IDisposable
     {
+        readonly Action putBack = Home.Keep();
+        public void Dispose() { putBack(); }
+
         // A page that stays busy until the test lets it go.
         sealed class Stuck : Page
         {
@@ -17,7 +20,7 @@ namespace Folga.Tests
             public override bool Busy { get { return Running; } }
         }
 
-        static MainForm Start()
+        internal static MainForm Start()
         {
             Home.Fresh();
             // No product host is called from a test: the servers' address is a closed local port.

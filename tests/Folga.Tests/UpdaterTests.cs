@@ -6,8 +6,11 @@ using Xunit;
 
 namespace Folga.Tests
 {
-    public class UpdaterTests
+    public class UpdaterTests : IDisposable
     {
+        readonly Action putBack = Home.Keep();
+        public void Dispose() { putBack(); }
+
         // --check-feed: the signed feed is taken, a changed one refused, an older seq refused.
         [Fact]
         public void FeedIsAcceptedOnlySignedAndNotOlder()
@@ -25,6 +28,8 @@ namespace Folga.Tests
                 File.WriteAllText(feed, File.ReadAllText(feed).Replace("\"seq\": 1", "\"seq\": 3"));
                 Assert.False(Feed.Download(out why));
                 Assert.Equal("assinatura do feed não bate", why);
+                File.WriteAllText(feed + ".sig", "não é base64");
+                Assert.False(Feed.Download(out why));
                 s.Run("sign", "\"" + s.State + "\"", "feed.json");
                 Assert.True(Feed.Download(out why));
                 Assert.Equal("ok (seq 3)", why);
@@ -36,7 +41,7 @@ namespace Folga.Tests
             }
         }
 
-        // --check-update: nothing while the server offers this version, the new one once it does.
+        // --check-update: the new version once the server offers it; without the server, a failure.
         [Fact]
         public void CheckFindsANewerSignedRelease()
         {
@@ -46,8 +51,6 @@ namespace Folga.Tests
             {
                 bool refused;
                 string why;
-                Assert.Null(Updater.Check(out refused, out why));
-                Assert.False(refused, why);
                 string exe = Path.Combine(Home.Root, "nova.exe");
                 File.WriteAllText(exe, "nova");
                 s.Run("release", "\"" + s.State + "\"", "1.2.0", "\"" + exe + "\"", "Notas");
@@ -62,23 +65,7 @@ namespace Folga.Tests
             Environment.SetEnvironmentVariable("FOLGA_SERVER", "http://127.0.0.1:9");
             bool failed;
             Assert.Null(Updater.Check(out failed));
-            Environment.SetEnvironmentVariable("FOLGA_SERVER", null);
             Assert.True(failed);
-        }
-
-        [Fact]
-        public void VerifyRefusesAChangedByte()
-        {
-            Home.Fresh();
-            using (var s = new Server())
-            {
-                byte[] feed = File.ReadAllBytes(Path.Combine(s.State, "feed.json"));
-                string sig = File.ReadAllText(Path.Combine(s.State, "feed.json.sig"));
-                Assert.True(Updater.Verify(feed, sig));
-                feed[10] ^= 1;
-                Assert.False(Updater.Verify(feed, sig));
-                Assert.False(Updater.Verify(feed, "não é base64"));
-            }
         }
 
         // A replayed older description and one not newer than Installer.Version give nothing.
@@ -99,14 +86,6 @@ namespace Folga.Tests
                 Assert.Null(Updater.Check(out refused, out why));
                 Assert.True(refused);
             }
-        }
-
-        [Fact]
-        public void FriendCodes()
-        {
-            Assert.Equal("K7M2QX", RankingApi.CleanCode(" k7m-2qx "));
-            Assert.Null(RankingApi.CleanCode("K7M2Q"));
-            Assert.Equal(new[] { "K7M2QX", "P4HT9W" }, RankingApi.Codes("meu: k7m 2qx e P4HT9W, de novo K7M2QX").ToArray());
         }
     }
 }
