@@ -23,7 +23,7 @@ namespace Folga {
 			this.selected = selected;
 			// Keyboard navigation starts at the marked item. A selected value outside the list
 			// draws no mark.
-			hot = selected;
+			hot = selected >= 0 && selected < items.Count ? selected : -1;
 			FormBorderStyle = FormBorderStyle.None;
 			ShowInTaskbar = false;
 			StartPosition = FormStartPosition.Manual;
