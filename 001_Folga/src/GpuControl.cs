@@ -624,10 +624,11 @@ namespace Folga {
             // outside those margins is kept as long as the driver allows it.
             Func<GpuKnob, int?, int?> fit = (k, v) =>
                 v.HasValue && k.Supported ? (int?)Math.Max(k.Min, Math.Min(k.Max, v.Value)) : null;
-            // Only power, max clock, voltage, zero-RPM and the fan curve are carried over from the
-            // original.
+            // Only power, max clock, voltage, clock offset, zero-RPM and the fan curve are carried
+            // over from the original.
             var t = new GpuSettings {
-                Power = fit(s.Power, o.Power), MaxMhz = fit(s.MaxClock, o.MaxMhz), MilliVolts = fit(s.Voltage, o.MilliVolts) };
+                Power = fit(s.Power, o.Power), MaxMhz = fit(s.MaxClock, o.MaxMhz), MilliVolts = fit(s.Voltage, o.MilliVolts),
+                ClockOffset = fit(s.ClockOffset, o.ClockOffset) };
             if (s.ZeroRpmSupported) t.ZeroRpm = o.ZeroRpm;
             // The curve is all or nothing: one point outside the current ranges drops it.
             if (s.FanSupported && o.FanTemps != null && o.FanSpeeds != null

@@ -54,7 +54,7 @@ namespace Folga.Tests
 
         // What tests change of the environment and of Feed.Current: a test class takes this when a
         // test starts and calls what it returns when the test ends, which puts them back.
-        static readonly string[] Shared = { "FOLGA_SERVER", "ProgramW6432", "SCHTASKS_STATE", "FOLGA_NET_TARGETS", "FOLGA_FAKE_FIRMWARE", "FOLGA_FAKE_WINGET_FAIL" };
+        static readonly string[] Shared = { "FOLGA_SERVER", "ProgramW6432", "SCHTASKS_STATE", "FOLGA_NET_TARGETS", "FOLGA_FAKE_FIRMWARE", "FOLGA_FAKE_WINGET_FAIL", "FOLGA_FAKE_GPU" };
 
         public static Action Keep()
         {

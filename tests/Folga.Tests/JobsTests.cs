@@ -121,6 +121,16 @@ namespace Folga.Tests
             Assert.Equal(2, Folga("--gpu-apply \"" + wanted + "\" \"" + applied + "\"", out output, "FOLGA_FAKE_GPU", "1", "XDG_DATA_HOME", data));
             Assert.Contains("\"kept\":false,\"revert\":\"ok\"", File.ReadAllText(applied));
             Assert.Equal(1, Folga("--gpu-nada", out output, "FOLGA_FAKE_GPU", "1", "XDG_DATA_HOME", data));
+
+            // Restoring a card that was already off factory before folga's first change puts back
+            // its clock offset too.
+            Environment.SetEnvironmentVariable("FOLGA_FAKE_GPU", "nvidia-restore");
+            Assert.Null(GpuControl.Apply(GpuControl.Read(), new GpuSettings { Power = 5 }));
+            File.Delete(GpuControl.OriginalPath);
+            Assert.Null(GpuControl.Apply(GpuControl.Read(), new GpuSettings { ClockOffset = -100 }));
+            Assert.Equal(-100, GpuControl.Read().ClockOffset.Value);
+            Assert.Null(GpuControl.RestoreOriginal());
+            Assert.Equal(0, GpuControl.Read().ClockOffset.Value);
         }
 
         [Fact]
