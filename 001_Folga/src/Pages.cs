@@ -129,7 +129,7 @@ namespace Folga
             Cascade(list);
             // The first visit starts a check. Later visits reuse the last result, unless a check
             // is still running.
-            if (apps == null) { if (!checking) Check(); return; }
+            if (apps == null || checking) { if (!checking) Check(); return; }
             Render();
         }
 
