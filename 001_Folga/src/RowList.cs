@@ -467,6 +467,7 @@ namespace Folga
         protected override void OnMouseClick(MouseEventArgs e)
         {
             base.OnMouseClick(e);
+            if (dragging) return;                                          // releasing a thumb drag is not a click
             if (e.X >= Width - Theme.F(BarGutter) && Scrollable) return;   // the bar is not a row
             int i = IndexAt(e.Location);
             if (i < 0) return;
