@@ -122,7 +122,7 @@ namespace Folga {
     }
 
     static FeedData Parse(byte[] bytes) {
-      var root = new JavaScriptSerializer().DeserializeObject(Encoding.UTF8.GetString(bytes)) as Dictionary<string, object>;
+      var root = new JavaScriptSerializer().DeserializeObject(Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF')) as Dictionary<string, object>;
       var d = new FeedData();
       if (root == null) return d;
       // The discord link is kept only when it is https.

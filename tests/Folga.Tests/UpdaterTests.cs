@@ -34,7 +34,13 @@ namespace Folga.Tests
                 Assert.True(Feed.Download(out why));
                 Assert.Equal("ok (seq 3)", why);
 
-                File.WriteAllText(feed, File.ReadAllText(feed).Replace("\"seq\": 3", "\"seq\": 2"));
+                // Um feed gravado com BOM vale como os outros.
+                File.WriteAllText(feed, File.ReadAllText(feed).Replace("\"seq\": 3", "\"seq\": 4"), new UTF8Encoding(true));
+                s.Run("sign", "\"" + s.State + "\"", "feed.json");
+                Assert.True(Feed.Download(out why));
+                Assert.Equal("ok (seq 4)", why);
+
+                File.WriteAllText(feed, File.ReadAllText(feed).Replace("\"seq\": 4", "\"seq\": 2"));
                 s.Run("sign", "\"" + s.State + "\"", "feed.json");
                 Assert.False(Feed.Download(out why));
                 Assert.StartsWith("feed mais antigo (seq 2)", why);
