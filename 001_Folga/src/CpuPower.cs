@@ -631,7 +631,7 @@ namespace Folga {
             meters.Values[2] = (int)Math.Round(s.Limit) + "%";
             meters.Fracs[2] = (float)(s.Limit / 100);
             meters.Details[2] = s.Limit >= 99.5 ? L.T("nada segurando o clock") : L.T("calor ou energia segurando o clock");
-            meters.Update2();
+            meters.Glide();
             // Redesenha o resumo so quando o nominal, o pico ou o depois mudaram.
             if (moved) Render();
         }

@@ -269,11 +269,11 @@ internal sealed class DetailsPage : Page
             R("Secure Boot", info.SecureBoot.Length > 0 ? L.T(info.SecureBoot) : "–"),
             R("TPM", info.Tpm.Length > 0 ? info.Tpm.Replace("TPM ", "") : L.T("não encontrado")),
         };
-        if (fw != null) Firmware2(rows);
+        if (fw != null) AddFirmware(rows);
         list.SetRows(rows);
     }
 
-    private void Firmware2(List<Row> rows)
+    private void AddFirmware(List<Row> rows)
     {
         var f = fw;
         // Indices follow the row order in Board: 0 is the board, 4 is Secure Boot and 5 is TPM.

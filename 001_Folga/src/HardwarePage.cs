@@ -300,7 +300,7 @@ namespace Folga {
             meters.Values[2] = (int)Math.Round((double)s.Ram) + "%";
             meters.Fracs[2] = s.Ram / 100f;
             meters.Details[2] = L.F("{0} de {1} em uso", Format.Size(s.RamUsed), Format.Size(s.RamTotal));
-            meters.Update2();
+            meters.Glide();
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace Folga
 {
     /// <summary>
     /// Three live gauges side by side: a title, a big value, a detail line and a bar each. The
-    /// bars glide toward Fracs on Update2, as CoreBars does.
+    /// bars glide toward Fracs on Glide, as CoreBars does.
     /// </summary>
     internal sealed class Meters : Drawn
     {
@@ -51,7 +51,7 @@ namespace Folga
 
         static float Clamp(float v) { return float.IsNaN(v) ? 0f : Math.Max(0f, Math.Min(1f, v)); }
 
-        public void Update2()
+        public void Glide()
         {
             if (!Theme.Motion) for (int i = 0; i < 3; i++) shown[i] = Clamp(Fracs[i]);
             anim.Start();

@@ -113,7 +113,7 @@ namespace Folga
                     if (Host.Current == this) AskShare(Host, bench, delegate(bool ok) { if (ok) Join(); });
                 });
 
-            Refresh2();
+            SubmitAndLoad();
         }
 
         public override void Close()
@@ -126,7 +126,7 @@ namespace Folga
         // Envia o resultado (uma vez por teste) e lê a posição junto da resposta;
         // sem envio, só pede a posição. O nick/código espelham o que o aparelho
         // usa para se reconhecer nas listas.
-        private void Refresh2()
+        private void SubmitAndLoad()
         {
             // Captures the generation at call time. Open, Close, Join and a retry all bump gen, so
             // a reply that arrives after any of them is dropped instead of overwriting the newer
@@ -279,7 +279,7 @@ namespace Folga
             // Consent turns a plain read into a submit. Bumping gen drops any reply from the
             // earlier non-sharing pass.
             gen++;
-            Refresh2();
+            SubmitAndLoad();
         }
 
         private string PrimaryText()
@@ -303,7 +303,7 @@ namespace Folga
                 // from the position request.
                 gen++;
                 problem = null;
-                Refresh2();
+                SubmitAndLoad();
                 return;
             }
             if (!Config.RankingShare.GetValueOrDefault())

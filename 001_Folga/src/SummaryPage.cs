@@ -29,7 +29,7 @@ namespace Folga {
             // Feed.Changed may fire off the UI thread, so the update is marshalled through Ui. A
             // hidden page skips it and refills the banner on its next final render.
             Feed.Changed += delegate { Ui(delegate { if (Visible) { FillBanner(); LayoutBody(); } }); };
-            secondary.Click += delegate { Refresh2(); };
+            secondary.Click += delegate { Scan(); };
             footer.Click += delegate { if (footer.Link) Host.ShowHistory(); };
         }
 
@@ -56,24 +56,24 @@ namespace Folga {
                 banner.Text = L.T("Responda com um clique. Vai sem nome.");
                 banner.ActionText = L.T("Responder");
                 banner.OnAction = delegate { Host.ShowInbox(2); };
-                banner.OnClose = delegate { State.Dismissed.Add("q:" + q.Id); State.Save(); Hide2(); };
+                banner.OnClose = delegate { State.Dismissed.Add("q:" + q.Id); State.Save(); HideBanner(); };
                 banner.Visible = true;
             } else if (b != null && b.Id.Length > 0 && !State.Dismissed.Contains(b.Id)) {
                 banner.Title = b.Title; banner.Text = b.Text;
                 banner.ActionText = string.IsNullOrEmpty(b.Action) ? L.T("Ver") : b.Action;
                 banner.OnAction = delegate { Host.OpenLink(b.Url); };
-                banner.OnClose = delegate { State.Dismissed.Add(b.Id); State.Save(); Hide2(); };
+                banner.OnClose = delegate { State.Dismissed.Add(b.Id); State.Save(); HideBanner(); };
                 banner.Visible = true;
             } else banner.Visible = false;
             banner.Invalidate();
         }
 
-        void Hide2() { banner.Visible = false; LayoutBody(); }
+        void HideBanner() { banner.Visible = false; LayoutBody(); }
 
         public override void Open() {
             Cascade(new[] { (Drawn)list });
             // Uses the cached result when Fresh allows it. Otherwise it starts a scan.
-            if (Fresh()) Render(cache, false); else Refresh2();
+            if (Fresh()) Render(cache, false); else Scan();
         }
 
         // Reabrir a aba não rescana tudo: o resultado vale por dois minutos, desde que
@@ -87,7 +87,7 @@ namespace Folga {
             return h.Count == 0 || h[0].Key < cachedAt.AddTicks(-(cachedAt.Ticks % TimeSpan.TicksPerSecond));
         }
 
-        void Refresh2() {
+        void Scan() {
             // Only one scan at a time. The flag is cleared only by the final UI callback.
             if (loading) return;
             loading = true;
