@@ -57,7 +57,7 @@ namespace Folga {
 			} else {
 				Render();
 			}
-			Cascade(new Drawn[]{list});
+			Cascade(list);
 		}
 
 		/// <summary>

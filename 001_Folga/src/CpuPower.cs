@@ -251,7 +251,7 @@ namespace Folga {
         }
 
         // Megahertz com separador de milhar
-        string Mhz(float mhz) { return ((int)Math.Round((double)mhz)).ToString("N0", L.Culture) + " MHz"; }
+        string Mhz(float mhz) { return ((int)Math.Round(mhz)).ToString("N0", L.Culture) + " MHz"; }
 
         // CPU ja maxada: escolher Para jogos nao ganha nada e lista vira Aplicar em duas linhas
         // iguais, que e o folga vendendo o que nao tem.

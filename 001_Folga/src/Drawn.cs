@@ -96,7 +96,7 @@ namespace Folga
                     attrs.SetColorMatrix(new ColorMatrix { Matrix33 = appear });
                     // The frame starts F(10) lower and slides up; at appear 0.5 it is drawn F(5)
                     // down.
-                    int shift = (int)Math.Round((double)((1f - appear) * Theme.F(10f)));
+                    int shift = (int)Math.Round((1f - appear) * Theme.F(10f));
                     e.Graphics.DrawImage(frame, new Rectangle(0, shift, Width, Height),
                         0, 0, Width, Height, GraphicsUnit.Pixel, attrs);
                 }
@@ -215,7 +215,7 @@ namespace Folga
             // Cells are floored to whole pixels, with three cells of quiet margin per side. For 25
             // modules in a 176 px card: floor(176/31) = 5 px cells, and offset (176-125)/2 = 25.5
             // centres the grid.
-            float cell = (float)Math.Floor((double)(size / (modules + 2f * quiet)));
+            float cell = (float)Math.Floor(size / (modules + 2f * quiet));
             float offset = (size - cell * modules) / 2f;
 
             SmoothingMode smoothing = g.SmoothingMode;

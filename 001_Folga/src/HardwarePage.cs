@@ -288,16 +288,16 @@ namespace Folga {
 
         void Show(Sample s) {
             HwInfo h = info;
-            meters.Values[0] = (int)Math.Round((double)s.Cpu) + "%";
+            meters.Values[0] = (int)Math.Round(s.Cpu) + "%";
             meters.Fracs[0] = s.Cpu / 100f;
             if (h != null)
                 meters.Details[0] = L.P(h.Cores, "{0} núcleo", "{0} núcleos")
                     + (s.CpuGhz > 0.2f ? " · " + Hardware.Ghz(s.CpuGhz * 1000) : "");
-            meters.Values[1] = (int)Math.Round((double)s.Gpu) + "%";
+            meters.Values[1] = (int)Math.Round(s.Gpu) + "%";
             meters.Fracs[1] = s.Gpu / 100f;
             // VRAM use is shown only when the total is known.
             if (h != null && h.Vram > 0) meters.Details[1] = L.F("{0} de {1} de VRAM", Format.Size(s.VramUsed), Format.Size(h.Vram));
-            meters.Values[2] = (int)Math.Round((double)s.Ram) + "%";
+            meters.Values[2] = (int)Math.Round(s.Ram) + "%";
             meters.Fracs[2] = s.Ram / 100f;
             meters.Details[2] = L.F("{0} de {1} em uso", Format.Size(s.RamUsed), Format.Size(s.RamTotal));
             meters.Glide();

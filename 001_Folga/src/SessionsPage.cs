@@ -83,8 +83,8 @@ namespace Folga
 				});
 
 			// Sessões e trocas de ajuste, do mais recente pro mais antigo.
-			List<KeyValuePair<DateTime, object>> timeline = sessions.Select(s => new KeyValuePair<DateTime, object>(s.Start, (object)s))
-				.Concat(events.Select(e => new KeyValuePair<DateTime, object>(e.Key, (object)e))).OrderByDescending(p => p.Key).ToList();
+			List<KeyValuePair<DateTime, object>> timeline = sessions.Select(s => new KeyValuePair<DateTime, object>(s.Start, s))
+				.Concat(events.Select(e => new KeyValuePair<DateTime, object>(e.Key, e))).OrderByDescending(p => p.Key).ToList();
 			// OrderByDescending is stable, so a session and a tuning event with the same timestamp
 			// keep the Concat order, with the session first.
 			foreach (KeyValuePair<DateTime, object> item in timeline)

@@ -71,7 +71,7 @@ namespace Folga {
         void HideBanner() { banner.Visible = false; LayoutBody(); }
 
         public override void Open() {
-            Cascade(new[] { (Drawn)list });
+            Cascade(list);
             // Uses the cached result when Fresh allows it. Otherwise it starts a scan.
             if (Fresh()) Render(cache, false); else Scan();
         }

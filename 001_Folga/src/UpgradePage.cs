@@ -28,7 +28,7 @@ namespace Folga {
             lead.Set("", Theme.Secondary, 15);
             footer.Set(L.T("Estimativas aproximadas em 1080p. O ganho real muda de jogo pra jogo."), Theme.Tertiary, 15);
             Buttons(null, null);
-            Cascade(new Drawn[] { list });
+            Cascade(list);
             // Hardware probing runs off the UI thread and the result comes back through Ui.
             // IsBackground lets the app close while a probe is still running.
             new Thread(() => {
