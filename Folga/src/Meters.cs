@@ -6,7 +6,7 @@ namespace Folga
 {
     /// <summary>
     /// Three live gauges side by side: a title, a big value, a detail line and a bar each. The
-    /// bars glide toward Fracs on Glide, as CoreBars does.
+    /// bars glide toward Fracs once Glide is called, as CoreBars does.
     /// </summary>
     internal sealed class Meters : Drawn
     {
